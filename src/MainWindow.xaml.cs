@@ -227,6 +227,11 @@ namespace AutoCAD_Scripter
                 // kept.
                 DWGForScripting.Items.Clear();
                 ScriptForScripting.Items.Clear();
+                CheckContextMenus();
+                CheckCreateScriptButton();
+                CheckParallelInstances();
+                // The batches written for the cleared selection are not run.
+                RunScriptButton.IsEnabled = false;
             }
 
             e.Handled = true;
@@ -778,14 +783,15 @@ namespace AutoCAD_Scripter
                 }
                 else
                 {
-                    // Groups drawings by parent folder, one batch per key. Example: C:\A\1.dwg,
-                    // C:\B\2.dwg and C:\A\3.dwg give C:\A -> [1, 3] and C:\B -> [2], so two
-                    // batches. Keys compare as exact strings, so "C:\A" and "c:\a" make two
-                    // groups. The count in CheckParallelInstances uses the same rule.
+                    // One batch per key. With Parallel Scripting, drawings are grouped by parent
+                    // folder. Example: C:\A\1.dwg, C:\B\2.dwg and C:\A\3.dwg give C:\A -> [1, 3]
+                    // and C:\B -> [2], so two batches. Keys compare as exact strings, so "C:\A" and
+                    // "c:\a" make two groups. The count in CheckParallelInstances uses the same rule.
+                    // Without it, all drawings share one key, so one batch runs them in list order.
                     Dictionary<string, List<string>> foldersAndDrawingsDict = new Dictionary<string, List<string>>();
                     foreach (string drawing in DWGForScripting.Items)
                     {
-                        var path = System.IO.Path.GetDirectoryName(drawing);
+                        var path = ParallelScriptingCheckBox.IsChecked == true ? System.IO.Path.GetDirectoryName(drawing) : "";
                         var exists = foldersAndDrawingsDict.ContainsKey(path);
                         if (!exists)
                         {
@@ -826,7 +832,7 @@ namespace AutoCAD_Scripter
                     {
                         var batchName = "batch" + i;
 
-                        // Example: with two folders the names are ConsoleBatchFile0.bat and
+                        // Example: with two groups the names are ConsoleBatchFile0.bat and
                         // ConsoleBatchFile1.bat, in the current directory.
                         var batchFile = String.Format("ConsoleBatchFile{0}.bat", i);
                         batches[batchName] = batchFile;
@@ -985,7 +991,7 @@ namespace AutoCAD_Scripter
             foreach (string drawingFile in drawingFiles)
             {
                 // One line per drawing, so the drawings in one batch run one after another. Only
-                // separate batches, one per folder, run side by side.
+                // separate batches, one per folder with Parallel Scripting, run side by side.
                 contents += "\"" + EscapeForBatch(accoreconsolePath) + "\" /i \"" + EscapeForBatch(drawingFile) + "\" /s \"" + EscapeForBatch(scriptFileFullPath) + "\"" + "\r\n";
             }
             contents += "exit" + "\r\n";
