@@ -822,7 +822,10 @@ namespace AutoCAD_Scripter
                     // All console batches share this one combined script, since the same scripts
                     // run on every drawing.
                     string scriptFile = "script0.scr";
-                    CreateConsoleScript(scriptFile, scriptFiles);
+                    if (!CreateConsoleScript(scriptFile, scriptFiles))
+                    {
+                        return;
+                    }
 
 
                     // Clearing stops batches left from an earlier Create from being started by
@@ -918,7 +921,16 @@ namespace AutoCAD_Scripter
                 combinedScriptText += "_.open \"" + currentDrawingFile + "\"" + "\r\n";
                 foreach (var currentScriptFile in scriptFiles)
                 {
-                    combinedScriptText += File.ReadAllText(currentScriptFile) + "\r\n";
+                    try
+                    {
+                        combinedScriptText += File.ReadAllText(currentScriptFile) + "\r\n";
+                    }
+                    catch
+                    {
+                        // A script that cannot be read stops Create: no script or batch is written.
+                        MessageBox.Show("Error: Unable to read from script files");
+                        return;
+                    }
 
                 }
                 combinedScriptText += "useri1 99" + "\r\n" + "useri1 0\r\n";
@@ -954,7 +966,7 @@ namespace AutoCAD_Scripter
             RunScriptButton.IsEnabled = true;
         }
 
-        private void CreateConsoleScript(string scriptFile, string[] scriptFiles)
+        private bool CreateConsoleScript(string scriptFile, string[] scriptFiles)
         {
             var combinedScriptText = "";
             try
@@ -964,12 +976,13 @@ namespace AutoCAD_Scripter
                     combinedScriptText += File.ReadAllText(currentScriptFile) + "\r\n";
                 }
                 // Each console instance ends the script with quit so it exits after each drawing.
-                // If reading a script fails, whatever text was gathered so far is still written.
                 combinedScriptText += "quit" + "\r\n";
             }
             catch
             {
+                // If reading a script fails, nothing is written and no batch is created.
                 MessageBox.Show("Error: Unable to read from script files");
+                return false;
             }
             try
             {
@@ -983,6 +996,7 @@ namespace AutoCAD_Scripter
             // CreateConsoleBatch reads this field rather than its scriptFile argument, so this
             // method must run before any batch is written.
             scriptFileFullPath = System.IO.Path.GetFullPath(scriptFile);
+            return true;
         }
 
         private void CreateConsoleBatch(string batchFile, List<string> drawingFiles, string scriptFile)
