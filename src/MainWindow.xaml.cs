@@ -70,18 +70,15 @@ namespace AutoCAD_Scripter
                 if (RunAsConsoleRadio.IsChecked == true && ParallelScriptingCheckBox.IsChecked == true && DWGForScripting.HasItems)
                 {
                     // Number of unique drawing parent directories -> Number of console batch files created.
-                    NumberOfInstancesTextBlock.Text = ((Func<string>)(() => {
-                        // Counts distinct parent folders, which equals the number of console
-                        // batches CreateScriptButton_Click will write.
-                        List<string> drawingPaths = new List<string>();
-                        foreach (string drawing in DWGForScripting.Items)
-                        {
-                            var path = System.IO.Path.GetDirectoryName(drawing);
-                            var matches = drawingPaths.Contains(path);
-                            if (!matches) { drawingPaths.Add(path); }
-                        }
-                        return (drawingPaths.Count).ToString();
-                    }))();
+                    // Counts distinct parent folders, which equals the number of console
+                    // batches CreateScriptButton_Click will write.
+                    List<string> drawingPaths = new List<string>();
+                    foreach (string drawing in DWGForScripting.Items)
+                    {
+                        var path = System.IO.Path.GetDirectoryName(drawing);
+                        if (!drawingPaths.Contains(path)) { drawingPaths.Add(path); }
+                    }
+                    NumberOfInstancesTextBlock.Text = drawingPaths.Count.ToString();
                 }
                 else
                 {
@@ -393,12 +390,11 @@ namespace AutoCAD_Scripter
         void RestorePreviousTree(TreeView myTreeView, string path)
         {
             // Restore the state of the treeview navigation on the left side of the window.
-            string str = path;
             // Example: "C:\Work\Dwg" splits to ["C:", "Work", "Dwg"]. The first part becomes "C:\"
             // so it matches drive headers, which keep the trailing separator from
             // GetLogicalDrives.
-            string[] pathSplit = str.Split(Path.DirectorySeparatorChar);
-            pathSplit[0] = String.Format(pathSplit[0] + Path.DirectorySeparatorChar);
+            string[] pathSplit = path.Split(Path.DirectorySeparatorChar);
+            pathSplit[0] = pathSplit[0] + Path.DirectorySeparatorChar;
 
             ItemCollection currentNodes = myTreeView.Items;
             int pathArrayIndex = 0;
@@ -792,8 +788,7 @@ namespace AutoCAD_Scripter
                     foreach (string drawing in DWGForScripting.Items)
                     {
                         var path = ParallelScriptingCheckBox.IsChecked == true ? System.IO.Path.GetDirectoryName(drawing) : "";
-                        var exists = foldersAndDrawingsDict.ContainsKey(path);
-                        if (!exists)
+                        if (!foldersAndDrawingsDict.ContainsKey(path))
                         {
                             foldersAndDrawingsDict[path] = new List<string>();
                         }
